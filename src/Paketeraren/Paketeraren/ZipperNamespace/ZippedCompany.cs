@@ -91,7 +91,7 @@ namespace Paketeraren
 			if (!dirinfo.Exists)
 				return;
 
-			var fileInfos = dirinfo.GetFiles(searchPattern, SearchOption.TopDirectoryOnly);
+			var fileInfos = dirinfo.GetFiles(searchPattern, new EnumerationOptions { MatchCasing = MatchCasing.CaseInsensitive, AttributesToSkip = 0 });
 			foreach (FileInfo fi in fileInfos)
 			{
 				// Check if file has been modified since last transfer

@@ -1,0 +1,9 @@
+using System;
+
+namespace PotensInterface
+{
+	[AttributeUsage(AttributeTargets.Property)]
+	public class PotensTransferIgnoreAttribute : Attribute
+	{
+	}
+}
