@@ -80,7 +80,7 @@ namespace Paketeraren
 
 			using (FileStream fs = File.Create(_timestampFileName))
 			{
-				byte[] content = new UTF8Encoding(true).GetBytes("Den spanska räven rev en annan räv."); ;
+				byte[] content = new UTF8Encoding(true).GetBytes("Den spanska räven rev en annan räv.");
 				fs.Write(content, 0, content.Length);
 			}
 		}
@@ -120,10 +120,8 @@ namespace Paketeraren
 							   select x;
 			foreach (FilförändringStatus ffs in changedFiles)
 			{
-				{
-					var filenameWithSubdir = Path.Combine(subdirectoryPathRelativeToCompanyPath, ffs.Filnamn);
-					zipArchive.CreateEntryFromFile(Path.Combine(companyPath, subdirectoryPathRelativeToCompanyPath, ffs.Filnamn), filenameWithSubdir, CompressionLevel.Optimal);
-				}
+				var filenameWithSubdir = Path.Combine(subdirectoryPathRelativeToCompanyPath, ffs.Filnamn);
+				zipArchive.CreateEntryFromFile(Path.Combine(companyPath, subdirectoryPathRelativeToCompanyPath, ffs.Filnamn), filenameWithSubdir, CompressionLevel.Optimal);
 			}
 		}
 	}
